@@ -45,12 +45,12 @@ namespace SimpleFile
 					case "I":
 					int vali=0;
 					vali= DBBaseFile.aReadFieldValues[temp_field].getValue(vali);
-					FieldData.Add(vali);					
+					lookfor = vali.ToString();					
 					break;
 					case "N":
 					double valn=0;
                     valn= DBBaseFile.aReadFieldValues[temp_field].getValue(valn);
-                    FieldData.Add(valn);					
+                    lookfor = valn.ToString();					
 					break;
 					case "D":
 					DateTime valdt=System.DateTime.Now;                    
@@ -62,14 +62,14 @@ namespace SimpleFile
                     }
                     else
                     {
-                    val=val+'"'+(string)(valdt.ToString("MM/dd/yyyy"))+'"';
+                    lookfor = valdt.ToString("MM/dd/yyyy");
                     }
 
 					break;
 					case "L":
 					bool b=false;
 					b= DBBaseFile.aReadFieldValues[temp_field].getValue(b);
-					val=val+'"'+(string)(b.ToString())+'"';                    
+					lookfor = b.ToString();                    
 					break;
                  }
               IFldValNum iFldArray = new IFldValNum(  lookfor,  recnum + 1  );

@@ -91,6 +91,9 @@ namespace SimpleFile
 			record_length	= DBM.get_record_length();
 			num_records     = ( fs.Length / (record_length + 8) );
 			CloseFiles();
+			if ( autoopen ) {
+				idxobject = new idx( HPX_file );
+			}
 		}
 
 		public void OpenFiles () {
@@ -212,7 +215,8 @@ namespace SimpleFile
 		}
 		
 		public string get_fieldval( string pCField ) {
-			return "xxx";
+			int pos = this.DBM.get_fieldname_position( pCField );
+			return aReadFieldValues[pos].getString();
 		}
 
 		public void write_control_file( ) {
@@ -220,7 +224,7 @@ namespace SimpleFile
 				this.write_file();
 			}
 			else {
-				this.write_edited_file(1);
+				this.write_edited_file(0);
 			}
 		}
 		
@@ -306,7 +310,6 @@ namespace SimpleFile
 			bw.Flush();
 			num_records++;
 			if ( indexexist == true ) {
-				num_records++;
 				this.recno = num_records;
 				sFldval = this.aFieldValues[this.indexfldnum].getString();
 				this.idxobject.append( sFldval, this.recno );
@@ -413,8 +416,7 @@ namespace SimpleFile
 			}
 			bw.Flush();
 			if ( indexexist == true ) {	
-				num_records++;
-				this.recno = num_records;
+				this.recno = recnumber + 1;
 				sFldval = this.aFieldValues[this.indexfldnum].getString();
 				this.idxobject.append( sFldval, this.recno );
 			}		
@@ -504,7 +506,7 @@ Debug.WriteLine( Convert.ToString(countr) + " second time");
 				this.loopcont = false;
 			}
 			else {
-				this.recno	 = reccnt + 1;
+				this.recno	 = reccnt;
 				read_file();
 				this.loopcont = true;
 			}
@@ -517,9 +519,9 @@ Debug.WriteLine( Convert.ToString(countr) + " second time");
 		public void loop_for_next_record ( ) {
 			string previouskey = this.idxobject.GetNextKey( this.loop_currentkey );
 			this.loop_currentkey = previouskey;
-			if ( previouskey.Substring( 0, this.loopfor_length ) == this.loop_basekey ) {
+			if ( previouskey != null && previouskey.Length >= this.loopfor_length && previouskey.Substring( 0, this.loopfor_length ) == this.loop_basekey ) {
 				long reccnt    = this.idxobject.get_key( previouskey );
-				this.recno     = reccnt + 1;
+				this.recno     = reccnt;
 				read_file();
 				this.loopcont = true;
 			}
@@ -547,7 +549,7 @@ Debug.WriteLine( Convert.ToString(countr) + " second time");
 				this.set_record_position(countr);
 				this.read_file();
 				string vtype = "string";
-				this.idxobject.append( this.aReadFieldValues[indfld].getValue( vtype ) , countr - 1);
+				this.idxobject.append( this.aReadFieldValues[indfld].getValue( vtype ) , countr);
 			}
 			this.idxobject.Commit();
 			this.reindexing = false;
@@ -575,6 +577,7 @@ Debug.WriteLine( Convert.ToString(countr) + " second time");
 				if ( arrRecno[i] > 0) {
 					this.set_record_position(arrRecno[i]);
 					this.read_file();
+					arrReturn[i] = this.get_fieldval( FldName );
 				}
 			}
 			return arrReturn;
