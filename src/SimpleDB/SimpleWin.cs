@@ -256,7 +256,10 @@ public void refresh_grid()
  grid1.GridController.AddController(SourceGrid3.Controllers.SelectionClipboard.Copy);
  Controls.Add(grid1);
 
- show_fields();
+ if (t == null)
+ {
+  show_fields();
+ }
  if (num > 0)
  {
   Scatter(1);
