@@ -50,6 +50,11 @@ namespace SourceGrid3
 			List.Insert(row, new RowInfo { Cells = new Cells.Real.Cell[grid.ColumnsCount] });
 			grid.Invalidate();
 		}
+		public void Remove(int row)
+		{
+			List.RemoveAt(row);
+			grid.Invalidate();
+		}
 	}
 
 	public class Selection

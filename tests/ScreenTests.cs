@@ -58,7 +58,8 @@ public class ScreenTests
 		Assert.Equal("bolt", Boxes(win)[0].Text);
 		Press(win, "<");
 		Assert.Equal("bolt", Boxes(win)[0].Text);
-		Press(win, ">");
+		Press(win, ">>");
+		Assert.Equal("gear", Boxes(win)[0].Text);
 		Press(win, ">");
 		Assert.Equal("gear", Boxes(win)[0].Text);
 		Press(win, "<<");
@@ -82,6 +83,41 @@ public class ScreenTests
 		Assert.Equal("bolt", Boxes(win)[0].Text);
 		win.Close();
 		Assert.Equal("nut 0.1 50 2026-01-20 True", TestDb.Read(new DB(met), 4));
+	}
+
+	[Fact]
+	public void Edit_saves_each_field_with_its_type()
+	{
+		string met = TestDb.WithParts(false, new[] { true, false, true, false, false }).MET_file;
+		SimpleWin win = Open(met);
+		Press(win, ">");
+		Press(win, "Edit");
+		Boxes(win)[0].Text = "nut";
+		Boxes(win)[1].Text = "60";
+		Press(win, "Save Changes");
+		Assert.Equal("nut", Grid(win)[2, 0].Value);
+		win.Close();
+		DB db = new DB(met);
+		Assert.Equal("nut 0.05 60 2026-04-15 True", TestDb.Read(db, 2));
+		Assert.Equal("bolt 0.25 400 2026-03-02 True", TestDb.Read(db, 1));
+	}
+
+	[Fact]
+	public void Delete_marks_the_record_and_drops_it_from_the_grid()
+	{
+		string met = TestDb.WithParts().MET_file;
+		SimpleWin win = Open(met);
+		Press(win, ">");
+		Press(win, "Delete");
+		Assert.Equal(3, Grid(win).Rows.Count);
+		Assert.Equal("gear", Grid(win)[2, 0].Value);
+		win.Close();
+		Assert.Equal('D', TestDb.Header(new DB(met), 1));
+		win = Open(met);
+		Assert.Equal(3, Grid(win).Rows.Count);
+		Press(win, ">");
+		Assert.Equal("gear", Boxes(win)[0].Text);
+		win.Close();
 	}
 
 	[Fact]

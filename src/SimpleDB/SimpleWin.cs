@@ -207,6 +207,10 @@ public void refresh_grid()
   		 GenDB.set_record_position(r+1);
          grid1.Rows[r+1].Tag = r;
   		 GenDB.read_file();
+         if (GenDB.deleted)
+         {
+            grid1.Rows[r+1].Tag = -1;
+         }
           for (int z = 0; z < i; z++)
   		 {
               switch (Convert.ToString(GenDB.DBM.fspec[z].get_field_type()))
@@ -251,6 +255,13 @@ public void refresh_grid()
           }
   		 GenDB.skip(1);
   }
+ for (int r = numrecords; r > 0; r--)
+ {
+    if (Convert.ToInt32(grid1.Rows[r].Tag) < 0)
+    {
+       grid1.Rows.Remove(r);
+    }
+ }
  grid1.AutoSize();
  grid1.Selection.FocusRowEntered +=new SourceGrid3.RowEventHandler (this.Control_RowChngd);
  grid1.GridController.AddController(SourceGrid3.Controllers.SelectionClipboard.Copy);
@@ -383,11 +394,16 @@ void Editbutt_Click(object sender, EventArgs e)
 
 void Deletebutt_Click(object sender, EventArgs e)
 	{
-	MessageBox.Show("Delete !");	
+	if (GenDB.num_records > 0)
+	{
+	   GenDB.delete(currentrecord);
+	   refresh_grid();
+	}
 	}
 void LastButton_Click(object sender, EventArgs e)
 	{
-	MessageBox.Show("Last!");	
+	   Position position = new Position(grid1.Rows.Count - 1, 1);
+	   grid1.Selection.Focus(position);
 	}
 void FirstButton_Click(object sender, EventArgs e)
 	{
@@ -467,6 +483,11 @@ void Scatter(int Row)
 
 void Gather_Append()
         {
+        Gather_Typed();
+	    GenDB.write_file();
+}
+void Gather_Typed()
+        {
         double Cost;
         int vbus;
         DateTime vdate;
@@ -486,35 +507,34 @@ void Gather_Append()
         
          {
            
-          switch (Convert.ToString(GenDB.DBM.fspec[i].get_field_type()))
+          switch (Convert.ToString(GenDB.DBM.fspec[fldnumscatter[i]].get_field_type()))
           {
 					case "C":
-					  GenDB.aFieldValues[i].setValue(t[i].Text);
+					  GenDB.aFieldValues[fldnumscatter[i]].setValue(t[i].Text);
 					break;
 					case "N":
 					  Cost = 0;
 					  Cost = Convert.ToDouble(t[i].Text);
-					  GenDB.aFieldValues[i].setValue(Cost);	
+					  GenDB.aFieldValues[fldnumscatter[i]].setValue(Cost);	
 					break;
 					case "I":
 					   vbus = 0;
 					   vbus = Convert.ToInt32(t[i].Text);
-					   GenDB.aFieldValues[i].setValue(vbus);
+					   GenDB.aFieldValues[fldnumscatter[i]].setValue(vbus);
 					break;
 					case "D":
 					  vdate = System.DateTime.Now;
 					  vdate = Convert.ToDateTime(t[i].Text);
-					  GenDB.aFieldValues[i].setValue(vdate );
+					  GenDB.aFieldValues[fldnumscatter[i]].setValue(vdate );
 					break;
 					case "L":
 					  vbool = false;
 					  vbool = Convert.ToBoolean(t[i].Text);
-					  GenDB.aFieldValues[i].setValue(vbool);	
+					  GenDB.aFieldValues[fldnumscatter[i]].setValue(vbool);	
 					break;
 		}
 		
 	  }
-	    GenDB.write_file();
 }
 void Gather()  
         {
@@ -529,13 +549,16 @@ void Gather()
        {
         Column = 0;
        }
+       GenDB.set_record_position(currentrecord + 1);
+       GenDB.read_file();
+       GenDB.aReadFieldValues.CopyTo(GenDB.aFieldValues, 0);
+       Gather_Typed();
        for (int i = 0; i < numtoscatter; i++)
        {
-               GenDB.aFieldValues[i].setValue(t[i].Text);
-               grid1[Row, i] = new SourceGrid3.Cells.Real.Cell(t[i].Text, typeof(string));
-               SourceGrid3.Cells.Views.Cell highlightText2 = (SourceGrid3.Cells.Views.Cell)grid1[Row, i].View.Clone();
+               grid1[Row, fldnumscatter[i]] = new SourceGrid3.Cells.Real.Cell(t[i].Text, typeof(string));
+               SourceGrid3.Cells.Views.Cell highlightText2 = (SourceGrid3.Cells.Views.Cell)grid1[Row, fldnumscatter[i]].View.Clone();
                highlightText2.TextAlignment = DevAge.Drawing.ContentAlignment.MiddleLeft;
-               grid1[Row, i].View= highlightText2;
+               grid1[Row, fldnumscatter[i]].View= highlightText2;
 
        }
          GenDB.set_record_position(currentrecord);

@@ -52,6 +52,7 @@ namespace SimpleFile
 		private int record_length;
 		public bool creating = false;
 		public bool found = false;
+		public bool deleted = false;
 		
 		public int recycledrecno = 0;
 		
@@ -628,6 +629,7 @@ Debug.WriteLine( Convert.ToString(countr) + " second time");
 			this.readerB = new BinaryReader(fs);
 
 			fs.Position = (recno - 1) * ( record_length + this.DBM.rec_header_length );
+			this.deleted = ( readerB.PeekChar() == 'D' );
 
 			fs.Position = fs.Position + DBM.rec_header_length;
 			long prev_pos, num_len;
