@@ -33,6 +33,21 @@ public class LibraryTests
 		Assert.Equal("gear 12.5 0 2026-05-30 False", TestDb.Text(db));
 		db.skip(5);
 		Assert.Equal(3, db.recno);
+		// a text field after the first one holding a two-byte character
+		DBMetaData meta = new DBMetaData(Path.ChangeExtension(db.MET_file, ".names.met"));
+		meta.FileNametoWrite = Path.ChangeExtension(db.MET_file, ".names.hpt");
+		meta.put_fields(new[] { "code", "name", "qty" }, new[] { 'C', 'C', 'I' }, new short[] { 4, 10, 4 },
+			new[] { "Code", "Name", "Qty" }, 18, 3, new[] { 'Y', 'Y', 'Y' }, new[] { "", "", "" });
+		meta.close_meta_file();
+		DB names = new DB(Path.ChangeExtension(db.MET_file, ".names.met"));
+		names.set_fieldval("code", "A1");
+		names.set_fieldval("name", "M\u00fcller");
+		names.aFieldValues[2].setValue(7);
+		names.write_file();
+		names.set_record_position(1);
+		names.read_file();
+		Assert.Equal("M\u00fcller", names.get_fieldval("name"));
+		Assert.Equal(7, names.aReadFieldValues[2].getValue(0));
 	}
 
 	[Fact]
@@ -85,6 +100,12 @@ public class LibraryTests
 		Assert.Equal(2, db.num_records);
 		Assert.Equal("bolt 0.25 400 2026-03-02 True", TestDb.Read(db, 1));
 		Assert.Equal("gear 12.5 0 2026-05-30 False", TestDb.Read(db, 2));
+		db = TestDb.WithParts(true);
+		db.pack("name", "washer");
+		db.seek("gear");
+		Assert.Equal("gear 12.5 0 2026-05-30 False", TestDb.Text(db));
+		db.seek("washer");
+		Assert.False(db.found);
 	}
 
 	[Fact]
@@ -114,6 +135,18 @@ public class LibraryTests
 		db.seek("bolt");
 		Assert.True(db.found);
 		Assert.Equal("bolt 0.25 400 2026-03-02 True", TestDb.Text(db));
+		db.OpenIndex();
+		Assert.Equal(2, db.IndexTree["washer"]);
+		// an index that the .met does not open at start
+		string met = TestDb.Create(true);
+		byte[] bytes = File.ReadAllBytes(met);
+		bytes[883] = 0;
+		File.WriteAllBytes(met, bytes);
+		db = new DB(met);
+		Assert.False(db.autoopen);
+		TestDb.Append(db, "nut", 0.1, 50, new DateTime(2026, 1, 1), false);
+		db.seek("nut");
+		Assert.Equal("nut 0.1 50 2026-01-01 False", TestDb.Text(db));
 	}
 
 	[Fact]

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;		//for MemoryStream
+using System.IO;		//for FileStream
 using BplusDotNet;
 
 using System.Collections;   //for BitArray only
@@ -111,7 +111,7 @@ namespace SimpleFile
 		}
 		
 		public void OpenIndex( ) {
-			Stream ndxStream  = new MemoryStream();
+			Stream ndxStream  = new FileStream( this.HPX_file, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite );
 			if (System.IO.File.Exists( this.HPX_file) == true) {
 				this.IndexTree = BplusTreeLong.SetupFromExistingStream((Stream)ndxStream);
 			}
@@ -313,6 +313,9 @@ namespace SimpleFile
 			if ( indexexist == true ) {
 				this.recno = num_records;
 				sFldval = this.aFieldValues[this.indexfldnum].getString();
+				if ( this.idxobject == null ) {
+					this.idxobject = new idx( this.HPX_file );
+				}
 				this.idxobject.append( sFldval, this.recno );
 			}
 			this.CloseFiles();
@@ -419,6 +422,9 @@ namespace SimpleFile
 			if ( indexexist == true ) {	
 				this.recno = recnumber + 1;
 				sFldval = this.aFieldValues[this.indexfldnum].getString();
+				if ( this.idxobject == null ) {
+					this.idxobject = new idx( this.HPX_file );
+				}
 				this.idxobject.append( sFldval, this.recno );
 			}		
 			this.CloseFiles();
@@ -491,6 +497,9 @@ Debug.WriteLine( Convert.ToString(countr) + " second time");
 			File.Copy( tempfile, HPT_file );
 			this.set_filename( HPT_file );
 			this.num_records = new FileInfo( HPT_file ).Length / (record_length + 8);
+			if ( indexexist == true ) {
+				this.reindex();
+			}
 		}
 		
 		public void loop_for_key ( string lookfor ) {
@@ -561,6 +570,9 @@ Debug.WriteLine( Convert.ToString(countr) + " second time");
 			long[] arrRecno = new long[NumToReturn];
 			string[] currkey = new string[NumToReturn];
 			arrReturn = new string[NumToReturn];
+			if ( this.idxobject == null ) {
+				this.idxobject = new idx( this.HPX_file );
+			}
 			
 			currkey[0] = this.idxobject.IndexTree.FirstKey();
 			for (int i = 1; i < NumToReturn; i++){
@@ -612,6 +624,9 @@ Debug.WriteLine( Convert.ToString(countr) + " second time");
 		}
 		
 		public void seek( string val ) {
+			if ( this.idxobject == null ) {
+				this.idxobject = new idx( this.HPX_file );
+			}
 			long key   = this.idxobject.get_key( val );
 			if ( key > 0) {
 				this.found = true;
@@ -677,6 +692,9 @@ Debug.WriteLine( Convert.ToString(countr) + " second time");
 							prev_pos += fldsum;
 							sr.DiscardBufferedData();
 							sr.BaseStream.Seek(prev_pos, SeekOrigin.Begin);
+						}
+						else {
+							prev_pos += len;
 						}
 					}
 					else {
