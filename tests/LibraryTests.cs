@@ -48,6 +48,12 @@ public class LibraryTests
 		names.read_file();
 		Assert.Equal("M\u00fcller", names.get_fieldval("name"));
 		Assert.Equal(7, names.aReadFieldValues[2].getValue(0));
+		names.set_fieldval("name", "Gr\u00fc\u00dfe J\u00f6rg");
+		names.write_file();
+		names.set_record_position(2);
+		names.read_file();
+		Assert.Equal("Gr\u00fc\u00dfe J", names.get_fieldval("name"));
+		Assert.Equal(7, names.aReadFieldValues[2].getValue(0));
 	}
 
 	[Fact]

@@ -261,6 +261,7 @@ namespace SimpleFile
 						//accounting for utf8
 						int removechars = arrByte.Length - pFld.Length;
 						sb1.Remove(sb1.Length - removechars, removechars);
+						sb1.Append( (char)0, this.DBM.get_length(countf) - Encoding.UTF8.GetByteCount( sb1.ToString() ) );
 					}
 
 					bw.Write(sb1.ToString());
@@ -373,6 +374,7 @@ namespace SimpleFile
 						//accounting for utf8
 						int removechars = arrByte.Length - pFld.Length;
 						sb1.Remove(sb1.Length - removechars, removechars);
+						sb1.Append( (char)0, this.DBM.get_length(countf) - Encoding.UTF8.GetByteCount( sb1.ToString() ) );
 					}
 
 					bw.Write(sb1.ToString());
