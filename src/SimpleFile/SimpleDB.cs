@@ -110,9 +110,17 @@ namespace SimpleFile
 			this.filename = pFilename;
 		}
 		
+		// the index object of idx, opened on first use when the .met does not open it at start
+		private void open_idxobject( ) {
+			if ( this.idxobject == null ) {
+				this.idxobject = new idx( this.HPX_file );
+			}
+		}
+
 		public void OpenIndex( ) {
+			bool exists = System.IO.File.Exists( this.HPX_file );
 			Stream ndxStream  = new FileStream( this.HPX_file, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite );
-			if (System.IO.File.Exists( this.HPX_file) == true) {
+			if (exists == true) {
 				this.IndexTree = BplusTreeLong.SetupFromExistingStream((Stream)ndxStream);
 			}
 			else {
@@ -314,9 +322,7 @@ namespace SimpleFile
 			if ( indexexist == true ) {
 				this.recno = num_records;
 				sFldval = this.aFieldValues[this.indexfldnum].getString();
-				if ( this.idxobject == null ) {
-					this.idxobject = new idx( this.HPX_file );
-				}
+				this.open_idxobject();
 				this.idxobject.append( sFldval, this.recno );
 			}
 			this.CloseFiles();
@@ -424,9 +430,7 @@ namespace SimpleFile
 			if ( indexexist == true ) {	
 				this.recno = recnumber + 1;
 				sFldval = this.aFieldValues[this.indexfldnum].getString();
-				if ( this.idxobject == null ) {
-					this.idxobject = new idx( this.HPX_file );
-				}
+				this.open_idxobject();
 				this.idxobject.append( sFldval, this.recno );
 			}		
 			this.CloseFiles();
@@ -506,9 +510,7 @@ Debug.WriteLine( Convert.ToString(countr) + " second time");
 		
 		public void loop_for_key ( string lookfor ) {
 			long reccnt;
-			if ( this.idxobject == null ) {
-				this.idxobject = new idx( this.HPX_file );
-			}
+			this.open_idxobject();
 			this.loop_currentkey = lookfor;
 			this.loop_basekey = lookfor;
 			reccnt		 = this.idxobject.get_key( lookfor );
@@ -572,9 +574,7 @@ Debug.WriteLine( Convert.ToString(countr) + " second time");
 			long[] arrRecno = new long[NumToReturn];
 			string[] currkey = new string[NumToReturn];
 			arrReturn = new string[NumToReturn];
-			if ( this.idxobject == null ) {
-				this.idxobject = new idx( this.HPX_file );
-			}
+			this.open_idxobject();
 			
 			currkey[0] = this.idxobject.IndexTree.FirstKey();
 			for (int i = 1; i < NumToReturn; i++){
@@ -626,9 +626,7 @@ Debug.WriteLine( Convert.ToString(countr) + " second time");
 		}
 		
 		public void seek( string val ) {
-			if ( this.idxobject == null ) {
-				this.idxobject = new idx( this.HPX_file );
-			}
+			this.open_idxobject();
 			long key   = this.idxobject.get_key( val );
 			if ( key > 0) {
 				this.found = true;
