@@ -70,7 +70,6 @@ namespace SimpleFile
       {
          FileGroup = pGroupName;
          rec_header_length = 8;
-         System.Text.StringBuilder sb = new StringBuilder();
          MetaFile = pGroupName;
 
          IndexFileNametoWrite = "Empty";
@@ -119,14 +118,13 @@ namespace SimpleFile
          // start at pos 1025 for num fields
          fs.Position = 1025;
 
-         int numrecords = br.ReadInt32();
-         numfields = numrecords;
+         numfields = br.ReadInt32();
 
          // length of records
          fs.Position = 1029;
          record_length = br.ReadInt32();
 
-         fspec = new FieldSpec[numrecords];
+         fspec = new FieldSpec[numfields];
          // go to starting pos for 1st field
          fs.Position = 1061;
          aOffset = new int[numfields];
@@ -134,7 +132,7 @@ namespace SimpleFile
          aColumnHeaders = new string[numfields];
          aFieldTypes = new char[numfields];
          int attrpos = 0;
-         for (int x = 0; x < numrecords; x++)
+         for (int x = 0; x < numfields; x++)
          {
             fspec[x] = new FieldSpec();
             fspec[x].load_from_meta(br, fs);
@@ -159,18 +157,17 @@ namespace SimpleFile
            if(lScatter)
            {
                fs.Position = 201;
-               long inumscatter = br.ReadInt32();
-               ScatterFldNum = (int)inumscatter;
-               aScatterFldNums = new int[inumscatter];
-               aScatterFldNames = new string[inumscatter];
+               ScatterFldNum = br.ReadInt32();
+               aScatterFldNums = new int[ScatterFldNum];
+               aScatterFldNames = new string[ScatterFldNum];
 
-               for(int x = 0;x < inumscatter;x++)
+               for(int x = 0;x < ScatterFldNum;x++)
                {
                    aScatterFldNums[x] = br.ReadInt32();
 
                }
                fs.Position = 300;
-               for(int x = 0;x < inumscatter;x++)
+               for(int x = 0;x < ScatterFldNum;x++)
                {
                    aScatterFldNames[x] = br.ReadString();
 

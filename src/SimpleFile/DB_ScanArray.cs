@@ -24,10 +24,8 @@ namespace SimpleFile
         }
         public void LoadArray(int FieldNumber)
          {
-             long numrec = DBBaseFile.num_records;
-             int num = (int)numrec;
+             int num = (int)DBBaseFile.num_records;
              string val;            
-             int temp_field = FieldNumber;
              for (int recnum = 0; recnum < num; recnum++)
              {
                  DBBaseFile.set_record_position(recnum + 1);
@@ -38,23 +36,23 @@ namespace SimpleFile
                  switch (Convert.ToString(DBBaseFile.DBM.fspec[FieldNumber].get_field_type())) {
 					case "C":
                     lookfor="temp";                 
-                    lookfor=DBBaseFile.aReadFieldValues[temp_field].getValue(lookfor);                    
+                    lookfor=DBBaseFile.aReadFieldValues[FieldNumber].getValue(lookfor);                    
                     val = val+'"'+lookfor+'"';
 					
 					break;
 					case "I":
 					int vali=0;
-					vali= DBBaseFile.aReadFieldValues[temp_field].getValue(vali);
+					vali= DBBaseFile.aReadFieldValues[FieldNumber].getValue(vali);
 					lookfor = vali.ToString();					
 					break;
 					case "N":
 					double valn=0;
-                    valn= DBBaseFile.aReadFieldValues[temp_field].getValue(valn);
+                    valn= DBBaseFile.aReadFieldValues[FieldNumber].getValue(valn);
                     lookfor = valn.ToString();					
 					break;
 					case "D":
 					DateTime valdt=System.DateTime.Now;                    
-					valdt = DBBaseFile.aReadFieldValues[temp_field].getValue(valdt);
+					valdt = DBBaseFile.aReadFieldValues[FieldNumber].getValue(valdt);
                     if (valdt.Equals(System.DateTime.MinValue))
                     {
                        
@@ -68,7 +66,7 @@ namespace SimpleFile
 					break;
 					case "L":
 					bool b=false;
-					b= DBBaseFile.aReadFieldValues[temp_field].getValue(b);
+					b= DBBaseFile.aReadFieldValues[FieldNumber].getValue(b);
 					lookfor = b.ToString();                    
 					break;
                  }

@@ -55,23 +55,13 @@ namespace SimpleFile
             DBBaseFile.set_record_position(1);
          }
          int numfields = DBBaseFile.DBM.get_numfields();
-
-         for (int x = 0; x < numfields; x++)
-         {
-            char p = DBBaseFile.DBM.fspec[x].get_field_type();
-            int y = DBBaseFile.DBM.fspec[x].get_length();
-            string z = DBBaseFile.DBM.fspec[x].get_name();
-            string a = DBBaseFile.DBM.fspec[x].get_cheader();
-         }
-         int numfiels = DBBaseFile.DBM.get_numfields();
-         string[] fldnames = new string[numfiels];
-         fldnames = DBBaseFile.DBM.get_fieldname_array();
+         string[] fldnames = DBBaseFile.DBM.get_fieldname_array();
 
 
          long numrecords = DBBaseFile.num_records;
          int numrecs = Convert.ToInt32(numrecords);
          string xrecord = "";
-         for (int x = 0; x < numfiels; x++)
+         for (int x = 0; x < numfields; x++)
          {
             xrecord = xrecord + '"' + fldnames[x]
                + '"' + "\t";
@@ -91,7 +81,7 @@ namespace SimpleFile
             }
             DBBaseFile.read_file();
             string xr = "";
-            for (int fld = 0; fld < numfiels; fld++)
+            for (int fld = 0; fld < numfields; fld++)
             {
                char c = DBBaseFile.DBM.fspec[fld].get_field_type();
                string type = Convert.ToString(c);

@@ -23,8 +23,6 @@ namespace SimpleFile
              {
                  the_stream = new FileStream(HPX_File, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite);
 
-                 int maxLeafNodeKeys = 30;
-                 int maxInteriorNodeKeys = 6;
                  allinserts = new Hashtable();
                  IndexTree = BplusTreeLong.SetupFromExistingStream(the_stream);
              }
@@ -77,7 +75,7 @@ namespace SimpleFile
              Open();
              if (IndexTree.ContainsKey(val))
              {
-                 return (long)IndexTree[val];
+                 return IndexTree[val];
              }
              return -1;
          }

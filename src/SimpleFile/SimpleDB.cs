@@ -121,12 +121,12 @@ namespace SimpleFile
 			bool exists = System.IO.File.Exists( this.HPX_file );
 			Stream ndxStream  = new FileStream( this.HPX_file, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite );
 			if (exists == true) {
-				this.IndexTree = BplusTreeLong.SetupFromExistingStream((Stream)ndxStream);
+				this.IndexTree = BplusTreeLong.SetupFromExistingStream(ndxStream);
 			}
 			else {
 				int recordsOrPages = 10;
 				int blockSize = 6;  // Includes the size of the 4 bytes required for each child or data pointer.
-				this.IndexTree = BplusTreeLong.InitializeInStream((Stream)ndxStream, recordsOrPages, blockSize);
+				this.IndexTree = BplusTreeLong.InitializeInStream(ndxStream, recordsOrPages, blockSize);
 			}
 		}
 
@@ -449,11 +449,9 @@ namespace SimpleFile
 			this.OpenFiles();
 			StreamReader sr = new StreamReader(fs);
 			string sHead;
-			int fBegin;
 			//read through all records and check for recyclable ones
 			for ( long countr = 0; countr <= this.num_records; countr++ ) {
 				fs.Position = (countr) * (record_length + this.DBM.rec_header_length );
-				fBegin = (int)(countr * (record_length + DBM.rec_header_length ));
 				sr.DiscardBufferedData();
 				StringBuilder sb = new StringBuilder ();
 				char[] cb = new char[1];
@@ -659,7 +657,7 @@ Debug.WriteLine( Convert.ToString(countr) + " second time");
 					fs.Position = prev_pos;
 					int len;
 					len = this.DBM.get_length(countr);
-					fldsum += (int)len;
+					fldsum += len;
 					sr.DiscardBufferedData();
 					char[] cb1 = new char[len];
 					sr.ReadBlock(cb1, 0, len);
@@ -735,7 +733,7 @@ Debug.WriteLine( Convert.ToString(countr) + " second time");
 					int lenblob;
 					lenblob = this.DBM.get_length(countr);
 					byte[] readBlobByte = new byte[lenblob];
-					fldsum += (int)lenblob;
+					fldsum += lenblob;
 					readBlobByte = readerB.ReadBytes( lenblob );
 
 					this.aReadFieldValues[countr].setValue( readBlobByte );
