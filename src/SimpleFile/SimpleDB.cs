@@ -90,7 +90,7 @@ namespace SimpleFile
 			set_filename( HPT_file );
 			OpenFiles();
 			record_length	= DBM.get_record_length();
-			num_records     = ( fs.Length / (record_length + 8) );
+			num_records     = ( fs.Length / (record_length + this.DBM.rec_header_length) );
 			CloseFiles();
 			if ( autoopen ) {
 				idxobject = new idx( HPX_file );
@@ -133,7 +133,7 @@ namespace SimpleFile
 		public void QuickWrite( double dd, int fldnum) {
 			OpenFiles();
 			binaryW = new BinaryWriter(fs);
-			fs.Position = (recno-1) * (record_length + 8) + (8+this.DBM.aOffset[fldnum]);
+			fs.Position = (recno-1) * (record_length + this.DBM.rec_header_length) + (this.DBM.rec_header_length + this.DBM.aOffset[fldnum]);
 			binaryW.Write(dd);
 			binaryW.Flush();
 		}
@@ -141,7 +141,7 @@ namespace SimpleFile
 		public void QuickWrite( DateTime dtenow, int fldnum) {
 			OpenFiles();
 			binaryW = new BinaryWriter(fs);
-			fs.Position = (recno-1) * (record_length + 8) + (8+this.DBM.aOffset[fldnum]);
+			fs.Position = (recno-1) * (record_length + this.DBM.rec_header_length) + (this.DBM.rec_header_length + this.DBM.aOffset[fldnum]);
 			long l = dtenow.Ticks;
 			binaryW.Write(l);
 			binaryW.Flush();
@@ -150,7 +150,7 @@ namespace SimpleFile
     public void QuickWrite( bool logical, int fldnum) {
 			OpenFiles();
 			binaryW = new BinaryWriter(fs);
-			fs.Position = (recno-1) * (record_length + 8) + (8+this.DBM.aOffset[fldnum]);
+			fs.Position = (recno-1) * (record_length + this.DBM.rec_header_length) + (this.DBM.rec_header_length + this.DBM.aOffset[fldnum]);
 			binaryW.Write(logical);
 			binaryW.Flush();
 		}
@@ -158,7 +158,7 @@ namespace SimpleFile
 		public void QuickWrite( string writethis, int fldnum) {
 			OpenFiles();
 			bw = new StreamWriter(fs);
-			fs.Position = (recno-1) * (record_length + 8) + (8+this.DBM.aOffset[fldnum]);
+			fs.Position = (recno-1) * (record_length + this.DBM.rec_header_length) + (this.DBM.rec_header_length + this.DBM.aOffset[fldnum]);
 			bw.Write(writethis);
 			bw.Flush();
 		}
@@ -168,7 +168,7 @@ namespace SimpleFile
 			StreamReader sr = new StreamReader(fs);
 			int l = tomatch.Length;
 			for( int countr = 0; countr < this.num_records; countr++ ) {
-				fs.Position = countr * (record_length + 8) + (8+this.DBM.aOffset[fldnum]);
+				fs.Position = countr * (record_length + this.DBM.rec_header_length) + (this.DBM.rec_header_length + this.DBM.aOffset[fldnum]);
 				StringBuilder sb = new StringBuilder();
 				sr.DiscardBufferedData();
 				char[] cb = new char[l];
@@ -176,7 +176,7 @@ namespace SimpleFile
 				sb.Append(cb);
 				string s = sb.ToString();
 				if (s == tomatch) {
-					fs.Position = countr * (record_length + 8) + (8+this.DBM.aOffset[fldreturn]);
+					fs.Position = countr * (record_length + this.DBM.rec_header_length) + (this.DBM.rec_header_length + this.DBM.aOffset[fldreturn]);
 					sr.DiscardBufferedData();
 					sb = new StringBuilder();
 					cb = new char[lengthtoreturn];
@@ -194,7 +194,7 @@ namespace SimpleFile
 			StreamReader sr = new StreamReader(fs);
 			int l = tomatch.Length;
 			for( int countr = 0; countr < this.num_records; countr++ ) {
-				fs.Position = countr * (record_length + 8) + (8+this.DBM.aOffset[fldnum]);
+				fs.Position = countr * (record_length + this.DBM.rec_header_length) + (this.DBM.rec_header_length + this.DBM.aOffset[fldnum]);
 				StringBuilder sb = new StringBuilder();
 				sr.DiscardBufferedData();
 				char[] cb = new char[l];
@@ -202,7 +202,7 @@ namespace SimpleFile
 				sb.Append(cb);
 				string s = sb.ToString();
 				if (s == tomatch) {
-					fs.Position = countr * (record_length + 8) + (8+this.DBM.aOffset[fldreturn]);
+					fs.Position = countr * (record_length + this.DBM.rec_header_length) + (this.DBM.rec_header_length + this.DBM.aOffset[fldreturn]);
 					sr.DiscardBufferedData();
 					sb = new StringBuilder();
 					cb = new char[lengthtoreturn];
@@ -340,7 +340,7 @@ namespace SimpleFile
 		private void mark_header( int recnumber, int pos, string x ) {
 			this.OpenFiles();
 			this.bw = new StreamWriter(fs);
-			this.fs.Position = (recnumber) * (record_length + 8 ) + pos;
+			this.fs.Position = (recnumber) * (record_length + this.DBM.rec_header_length ) + pos;
 			this.fs.Flush();
 			this.bw.Write(x);
 			this.bw.Flush();
@@ -352,7 +352,7 @@ namespace SimpleFile
 			bw = new StreamWriter(fs);
 			binaryW = new BinaryWriter(fs);
 		
-			fs.Position = (recnumber) * ( record_length + 8 );
+			fs.Position = (recnumber) * ( record_length + this.DBM.rec_header_length );
 			fs.Flush();
 			string sFldval;
 			StringBuilder sb;
@@ -500,7 +500,7 @@ Debug.WriteLine( Convert.ToString(countr) + " second time");
 			File.Delete( HPT_file );
 			File.Copy( tempfile, HPT_file );
 			this.set_filename( HPT_file );
-			this.num_records = new FileInfo( HPT_file ).Length / (record_length + 8);
+			this.num_records = new FileInfo( HPT_file ).Length / (record_length + this.DBM.rec_header_length);
 			if ( indexexist == true ) {
 				this.reindex();
 			}
