@@ -183,14 +183,11 @@ public void refresh_grid()
 {
   long num;
   int i;
-  string parmfile = filename;
-  GenDB = new DB(parmfile);
+  GenDB = new DB(filename);
   i= GenDB.DBM.get_numfields();
   fldnumscatter = GenDB.DBM.aScatterFldNums;
   numtoscatter = GenDB.DBM.ScatterFldNum;
   controltext = GenDB.DBM.aScatterFldNames;
-  string[] fieldname = new string[i];
-  fieldname = GenDB.DBM.get_fieldname_array();
   num = GenDB.num_records;
   int numrecords = (int)num;
   grid1.Redim(numrecords, i);
@@ -216,40 +213,40 @@ public void refresh_grid()
               switch (Convert.ToString(GenDB.DBM.fspec[z].get_field_type()))
               {
 					case "C":
-					string ighdchdsa;
+					string vtext;
 
-					ighdchdsa="temp";					
-					ighdchdsa=GenDB.aReadFieldValues[z].getValue(ighdchdsa);
-					grid1[r+1,z] = new SourceGrid3.Cells.Real.Cell(ighdchdsa, typeof(string));
-                    SourceGrid3.Cells.Views.Cell textcell8 = (SourceGrid3.Cells.Views.Cell)grid1[r + 1, z].View.Clone();
-                textcell8.TextAlignment = DevAge.Drawing.ContentAlignment.MiddleLeft;
-                grid1[r + 1, z].View= textcell8;
+					vtext="temp";					
+					vtext=GenDB.aReadFieldValues[z].getValue(vtext);
+					grid1[r+1,z] = new SourceGrid3.Cells.Real.Cell(vtext, typeof(string));
+                    SourceGrid3.Cells.Views.Cell textcell = (SourceGrid3.Cells.Views.Cell)grid1[r + 1, z].View.Clone();
+                textcell.TextAlignment = DevAge.Drawing.ContentAlignment.MiddleLeft;
+                grid1[r + 1, z].View= textcell;
 					break;
 					case "N":
-					double phs=0;
+					double vnumber=0;
 
-					phs= GenDB.aReadFieldValues[z].getValue(phs);
-					grid1[r+1,z] = new SourceGrid3.Cells.Real.Cell(phs, typeof(double));
+					vnumber= GenDB.aReadFieldValues[z].getValue(vnumber);
+					grid1[r+1,z] = new SourceGrid3.Cells.Real.Cell(vnumber, typeof(double));
 					break;
 					case "I":
-					int phx=0;
+					int vint=0;
 
-					phx= GenDB.aReadFieldValues[z].getValue(phx);
-					grid1[r+1,z] = new SourceGrid3.Cells.Real.Cell(phx, typeof(int));                    
+					vint= GenDB.aReadFieldValues[z].getValue(vint);
+					grid1[r+1,z] = new SourceGrid3.Cells.Real.Cell(vint, typeof(int));                    
 					break;
 					case "D":
-					DateTime ipp1;
+					DateTime vdate;
 
-					ipp1=System.DateTime.Now;
-					ipp1=GenDB.aReadFieldValues[z].getValue(ipp1);
-					grid1[r+1,z] = new SourceGrid3.Cells.Real.Cell(ipp1, typeof(DateTime));					
+					vdate=System.DateTime.Now;
+					vdate=GenDB.aReadFieldValues[z].getValue(vdate);
+					grid1[r+1,z] = new SourceGrid3.Cells.Real.Cell(vdate, typeof(DateTime));					
 					break;
 					case "L":
-					bool bigp1;
+					bool vbool;
 
-					bigp1=false;					
-					bigp1=GenDB.aReadFieldValues[z].getValue(bigp1);
-					grid1[r+1,z] = new SourceGrid3.Cells.Real.Cell(bigp1, typeof(bool));	
+					vbool=false;					
+					vbool=GenDB.aReadFieldValues[z].getValue(vbool);
+					grid1[r+1,z] = new SourceGrid3.Cells.Real.Cell(vbool, typeof(bool));	
 					break;
               }
           }
@@ -488,8 +485,8 @@ void Gather_Append()
 }
 void Gather_Typed()
         {
-        double Cost;
-        int vbus;
+        double vnumber;
+        int vint;
         DateTime vdate;
         bool vbool;
         SourceGrid3.Position gridpos = grid1.Selection.ActivePosition;
@@ -513,14 +510,14 @@ void Gather_Typed()
 					  GenDB.aFieldValues[fldnumscatter[i]].setValue(t[i].Text);
 					break;
 					case "N":
-					  Cost = 0;
-					  Cost = Convert.ToDouble(t[i].Text);
-					  GenDB.aFieldValues[fldnumscatter[i]].setValue(Cost);	
+					  vnumber = 0;
+					  vnumber = Convert.ToDouble(t[i].Text);
+					  GenDB.aFieldValues[fldnumscatter[i]].setValue(vnumber);	
 					break;
 					case "I":
-					   vbus = 0;
-					   vbus = Convert.ToInt32(t[i].Text);
-					   GenDB.aFieldValues[fldnumscatter[i]].setValue(vbus);
+					   vint = 0;
+					   vint = Convert.ToInt32(t[i].Text);
+					   GenDB.aFieldValues[fldnumscatter[i]].setValue(vint);
 					break;
 					case "D":
 					  vdate = System.DateTime.Now;
@@ -556,9 +553,9 @@ void Gather()
        for (int i = 0; i < numtoscatter; i++)
        {
                grid1[Row, fldnumscatter[i]] = new SourceGrid3.Cells.Real.Cell(t[i].Text, typeof(string));
-               SourceGrid3.Cells.Views.Cell highlightText2 = (SourceGrid3.Cells.Views.Cell)grid1[Row, fldnumscatter[i]].View.Clone();
-               highlightText2.TextAlignment = DevAge.Drawing.ContentAlignment.MiddleLeft;
-               grid1[Row, fldnumscatter[i]].View= highlightText2;
+               SourceGrid3.Cells.Views.Cell textcell = (SourceGrid3.Cells.Views.Cell)grid1[Row, fldnumscatter[i]].View.Clone();
+               textcell.TextAlignment = DevAge.Drawing.ContentAlignment.MiddleLeft;
+               grid1[Row, fldnumscatter[i]].View= textcell;
 
        }
          GenDB.set_record_position(currentrecord);
