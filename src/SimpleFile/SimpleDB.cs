@@ -529,10 +529,10 @@ Debug.WriteLine( Convert.ToString(countr) + " second time");
 		}
 		
 		public void loop_for_next_record ( ) {
-			string previouskey = this.idxobject.GetNextKey( this.loop_currentkey );
-			this.loop_currentkey = previouskey;
-			if ( previouskey != null && previouskey.Length >= this.loopfor_length && previouskey.Substring( 0, this.loopfor_length ) == this.loop_basekey ) {
-				long reccnt    = this.idxobject.get_key( previouskey );
+			string nextkey = this.idxobject.GetNextKey( this.loop_currentkey );
+			this.loop_currentkey = nextkey;
+			if ( nextkey != null && nextkey.Length >= this.loopfor_length && nextkey.Substring( 0, this.loopfor_length ) == this.loop_basekey ) {
+				long reccnt    = this.idxobject.get_key( nextkey );
 				this.recno     = reccnt;
 				read_file();
 				this.loopcont = true;
@@ -683,8 +683,8 @@ Debug.WriteLine( Convert.ToString(countr) + " second time");
 				
 					string harv = sb.ToString();
 					char trimmer = (char)0;   //ascii zero value
-					string aryr = harv.TrimEnd( trimmer );
-					this.aReadFieldValues[countr].setValue( aryr );
+					string trimmed = harv.TrimEnd( trimmer );
+					this.aReadFieldValues[countr].setValue( trimmed );
 					if(removechars > 0) {
 						if (thischeck > 0 ) {
 							prev_pos += fldsum;
